@@ -1,0 +1,7 @@
+namespace Scoreboard.Database
+{
+    public interface IBusinessEntity
+    {
+        int Id { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Scoreboard.Controls
+{
+	public class AdView : View
+	{
+		public AdView()
+		{
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using SQLite;
+namespace Scoreboard.Database
+{
+	public class BusinessEntityBase : IBusinessEntity
+    {
+		public BusinessEntityBase()
+		{
+		}
+
+		[PrimaryKey, AutoIncrement]
+		public int Id { get; set; }
+	}
+}
