@@ -4,7 +4,6 @@ using Acr.UserDialogs;
 using Microsoft.Azure.Mobile.Analytics;
 using System.Collections.Generic;
 using Plugin.Settings;
-using Scoreboard.ObjectModel;
 using Xamarin.Forms;
 
 namespace Scoreboard

@@ -328,7 +328,7 @@ namespace Scoreboard
         public Command<string> GoToManageCommand => goToManageCommand ?? (goToManageCommand = new Command<string>(async (a) => await ExecuteGoToManageCommand(a)));
 
         async Task ExecuteGoToManageCommand(string type) {
-            await Navigation.PushAsync(new ManagePage(type == "game" ? ManageType.Game : ManageType.Player));
+            await Navigation.PushAsync(new ManagePage(type == "game" ? ManageType.GameNames : ManageType.PlayerNames));
         }
 
         Command<string> goToSiteCommandExt;

@@ -53,11 +53,11 @@ public class ManageViewModel : ViewModelBase
             switch (manageType)
             {
                 case ManageType.GameNames:
-                    var gameTask = DataService.ListGameNames();
+                    var gameTask = DataService.GetGameNames();
                     games = await gameTask;
                     break;
                 case ManageType.PlayerNames:
-                    var playerTask = DataService.ListPlayerNames();
+                    var playerTask = DataService.GetPlayerNames();
                     players = await playerTask;
                     break;
             }
@@ -67,14 +67,14 @@ public class ManageViewModel : ViewModelBase
                 if (games is not null)
                 {
                     Items.Clear();
-                    Items.AddRange(games.Select(arg => arg.Name));
+                    Items.AddRange(games);
                     return;
                 }
 
                 if (players is not null)
                 {
                     Items.Clear();
-                    Items.AddRange(players.Select(arg => arg.Name));
+                    Items.AddRange(players);
                 }
             });
         }

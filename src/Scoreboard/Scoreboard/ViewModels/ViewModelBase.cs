@@ -1,4 +1,5 @@
 using MvvmHelpers;
+using NLog;
 using Scoreboard.Database;
 using Xamarin.Forms;
 
@@ -14,5 +15,9 @@ namespace Scoreboard
 		protected INavigation Navigation { get; }
 
 		public IDataService DataService => dataService ?? (dataService = DependencyService.Get<IDataService>());
+
+		protected static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+		protected Task InvokeOnMainThread(Action action) => Device.InvokeOnMainThreadAsync(action);
 	}
 }

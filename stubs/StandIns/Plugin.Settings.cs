@@ -1,0 +1,49 @@
+// Stand-in for Plugin.Settings: values kept in a small file in the folder the app's database uses
+// (Environment.SpecialFolder.Personal), so they survive a restart.
+using System.Globalization;
+using System.Text.Json;
+
+namespace Plugin.Settings.Abstractions
+{
+    public interface ISettings
+    {
+        T GetValueOrDefault<T>(string key, T defaultValue);
+        bool AddOrUpdateValue<T>(string key, T value);
+    }
+}
+
+namespace Plugin.Settings
+{
+    using Plugin.Settings.Abstractions;
+
+    public static class CrossSettings
+    {
+        public static ISettings Current { get; } = new FileSettings();
+
+        sealed class FileSettings : ISettings
+        {
+            static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "settings.json");
+
+            static Dictionary<string, string> Read() => File.Exists(FilePath)
+                ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
+                : new();
+
+            public T GetValueOrDefault<T>(string key, T defaultValue) => Read().TryGetValue(key, out var text)
+                ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture)
+                : defaultValue;
+
+            public bool AddOrUpdateValue<T>(string key, T value)
+            {
+                lock (this)
+                {
+                    var values = Read();
+                    var text = Convert.ToString(value, CultureInfo.InvariantCulture);
+                    if (values.TryGetValue(key, out var old) && old == text) return false;
+                    values[key] = text;
+                    File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
+                    return true;
+                }
+            }
+        }
+    }
+}
