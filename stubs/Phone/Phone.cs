@@ -106,7 +106,7 @@ public class Phone
 
         void Show(Element element, List<string> lines)
         {
-            if (element is null or VisualElement { IsVisible: false }) return;
+            if (element is VisualElement { IsVisible: false }) return;
             switch (element)
             {
                 case Label label:

@@ -3,8 +3,8 @@
 // input; end of input cancels.
 namespace Acr.UserDialogs
 {
-    public enum MaskType { Black, Clear, Gradient, None }
-    public enum InputType { Default, Email, Name, Number, Password }
+    public enum MaskType { Black, None }
+    public enum InputType { Default }
 
     public class PromptResult(bool ok, string value)
     {

@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Reflection;
 using System.Windows.Input;
-using Xamarin.Forms.Xaml;
 
 namespace Xamarin.Forms
 {
@@ -190,7 +189,7 @@ namespace Xamarin.Forms
         {
             foreach (var binding in bindings.Values) binding.Apply(BindingContext);
             foreach (var child in (this as Element)?.LogicalChildren ?? [])
-                child?.ApplyBindings();
+                child.ApplyBindings();
         }
     }
 
@@ -227,11 +226,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class FocusEventArgs(VisualElement visualElement, bool isFocused) : EventArgs
-    {
-        public VisualElement VisualElement { get; } = visualElement;
-        public bool IsFocused { get; } = isFocused;
-    }
+    public class FocusEventArgs : EventArgs { }
 
     public class VisualElement : Element
     {
@@ -242,7 +237,7 @@ namespace Xamarin.Forms
 
         public bool Focus()
         {
-            Focused?.Invoke(this, new FocusEventArgs(this, true));
+            Focused?.Invoke(this, new FocusEventArgs());
             return true;
         }
     }
@@ -263,7 +258,6 @@ namespace Xamarin.Forms
         public FontAttributes FontAttributes { get; set; }
         public string FontFamily { get; set; }
         public Color TextColor { get; set; }
-        public TextAlignment HorizontalTextAlignment { get; set; }
         public TextAlignment VerticalTextAlignment { get; set; }
     }
 
@@ -300,7 +294,6 @@ namespace Xamarin.Forms
     public class StackLayout : Layout
     {
         public StackOrientation Orientation { get; set; }
-        public double Spacing { get; set; }
     }
 
     public class Grid : Layout
@@ -373,7 +366,7 @@ namespace Xamarin.Forms
             set => view = Adopt(value);
         }
 
-        public override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(View);
+        public override IEnumerable<Element> LogicalChildren => View == null ? base.LogicalChildren : base.LogicalChildren.Append(View);
     }
 
     public class DataTemplate(Func<object> create)
@@ -381,15 +374,8 @@ namespace Xamarin.Forms
         public object CreateContent() => create();
     }
 
-    public class SelectedItemChangedEventArgs(object selectedItem) : EventArgs
-    {
-        public object SelectedItem { get; } = selectedItem;
-    }
-
-    public class ItemTappedEventArgs(object item) : EventArgs
-    {
-        public object Item { get; } = item;
-    }
+    public class SelectedItemChangedEventArgs : EventArgs { }
+    public class ItemTappedEventArgs : EventArgs { }
 
     public class ListView : View
     {
@@ -425,7 +411,7 @@ namespace Xamarin.Forms
             {
                 if (Equals(selectedItem, value)) return;
                 selectedItem = value;
-                ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(value));
+                ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs());
             }
         }
 
@@ -462,7 +448,7 @@ namespace Xamarin.Forms
         public void NotifyRowTapped(Cell cell)
         {
             SelectedItem = cell.BindingContext;
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(cell.BindingContext));
+            ItemTapped?.Invoke(this, new ItemTappedEventArgs());
         }
     }
 
@@ -471,9 +457,9 @@ namespace Xamarin.Forms
         public string Title { get; } = title;
     }
 
-    public class TableRoot(string title = null) : List<TableSection>
+    public class TableRoot : List<TableSection>
     {
-        public string Title { get; } = title;
+        public TableRoot(string title) { }
     }
 
     public class TableView : View
@@ -528,7 +514,7 @@ namespace Xamarin.Forms
             set => content = Adopt(value);
         }
 
-        public override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Append(Content);
+        public override IEnumerable<Element> LogicalChildren => Content == null ? base.LogicalChildren : base.LogicalChildren.Append(Content);
     }
 
     public class NavigationPage : Page
@@ -572,14 +558,8 @@ namespace Xamarin.Forms
         public Application() => Current = this;
         public static Application Current { get; private set; }
         public Page MainPage { get; set; }
-        protected virtual void OnStart() { }
-
-        // What the phone does when it launches the app: starts it and shows its main page.
-        public void Start()
-        {
-            OnStart();
-            MainPage.SendAppearing();
-        }
+        // What the phone does when it launches the app: shows its main page.
+        public void Start() => MainPage.SendAppearing();
     }
 }
 
@@ -588,8 +568,8 @@ namespace Xamarin.Forms.Xaml
     public enum XamlCompilationOptions { Skip = 1, Compile = 2 }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
-    public sealed class XamlCompilationAttribute(XamlCompilationOptions compilationOptions) : Attribute
+    public sealed class XamlCompilationAttribute : Attribute
     {
-        public XamlCompilationOptions CompilationOptions { get; } = compilationOptions;
+        public XamlCompilationAttribute(XamlCompilationOptions compilationOptions) { }
     }
 }

@@ -46,5 +46,5 @@ public abstract class AppTest
     }
 
     protected static IEnumerable<T> Find<T>(Element element) =>
-        (element is T found ? [found] : Enumerable.Empty<T>()).Concat(element.LogicalChildren.Where(c => c != null).SelectMany(Find<T>));
+        (element is T found ? [found] : Enumerable.Empty<T>()).Concat(element.LogicalChildren.SelectMany(Find<T>));
 }
