@@ -22,25 +22,35 @@ namespace Plugin.Settings
 
         sealed class FileSettings : ISettings
         {
-            static string FilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "settings.json");
+            string path;
+            Dictionary<string, string> values;
 
-            static Dictionary<string, string> Read() => File.Exists(FilePath)
-                ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath))
-                : new();
+            // The file is read again only when the folder has changed.
+            Dictionary<string, string> Values()
+            {
+                var current = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "settings.json");
+                if (current != path)
+                {
+                    values = File.Exists(current) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(current)) : new();
+                    path = current;
+                }
+                return values;
+            }
 
-            public T GetValueOrDefault<T>(string key, T defaultValue) => Read().TryGetValue(key, out var text)
-                ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture)
-                : defaultValue;
+            public T GetValueOrDefault<T>(string key, T defaultValue)
+            {
+                lock (this)
+                    return Values().TryGetValue(key, out var text) ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture) : defaultValue;
+            }
 
             public bool AddOrUpdateValue<T>(string key, T value)
             {
                 lock (this)
                 {
-                    var values = Read();
                     var text = Convert.ToString(value, CultureInfo.InvariantCulture);
-                    if (values.TryGetValue(key, out var old) && old == text) return false;
+                    if (Values().TryGetValue(key, out var old) && old == text) return false;
                     values[key] = text;
-                    File.WriteAllText(FilePath, JsonSerializer.Serialize(values));
+                    File.WriteAllText(path, JsonSerializer.Serialize(values));
                     return true;
                 }
             }
