@@ -11,6 +11,9 @@ public class RuleTests : AppTest
     [InlineData(1, 2, 5, 4, "Cy with a total of 5")]
     [InlineData(1, 2, 3, 5, "Dee with a total of 5")]
     [InlineData(5, 5, 1, 1, "everyone! It's a tie, with a total of 5")]
+    [InlineData(1, 5, 5, 1, "everyone! It's a tie, with a total of 5")]
+    [InlineData(1, 2, 5, 5, "everyone! It's a tie, with a total of 5")]
+    [InlineData(5, 1, 1, 5, "everyone! It's a tie, with a total of 5")]
     public void TheWinnerHasTheHighestScoreAndEqualLeadersTie(double ann, double bob, double cy, double dee, string announced)
     {
         StartGame("Hearts", "Ann", "Bob", "Cy", "Dee");

@@ -217,7 +217,9 @@ namespace Scoreboard
                     winner = Settings.Player2Name;
                     winnerScore = Settings.Player2Score;
                 }
-                else if (Math.Abs(Settings.Player1Score - Settings.Player2Score) < .0001)
+
+                if (new[] { (Settings.Player1Name, Settings.Player1Score), (Settings.Player2Name, Settings.Player2Score), (Settings.Player3Name, Settings.Player3Score), (Settings.Player4Name, Settings.Player4Score) }
+                        .Count(p => !string.IsNullOrWhiteSpace(p.Item1) && Math.Abs(p.Item2 - winnerScore) < .0001) > 1)
                 {
                     winner = "everyone! It's a tie,";
                 }
