@@ -13,20 +13,20 @@ namespace Scoreboard
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int currentRound      = 0;
-            int previousGameRound = 0;
+            int currentPlayer = 0;
+            int player        = 0;
 
-            int.TryParse(value.ToString(), out currentRound);
-            int.TryParse(parameter.ToString(), out previousGameRound);
+            int.TryParse(value.ToString(), out currentPlayer);
+            int.TryParse(parameter.ToString(), out player);
 
-            if (currentRound == previousGameRound)
+            if (currentPlayer == player)
             {
-                // Current round
+                // Current player
                 return FontAttributes.Bold;
             }
             else
             {
-                // Not the current round
+                // Not the current player
                 return FontAttributes.None;
             }
         }
@@ -45,20 +45,20 @@ namespace Scoreboard
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int currentRound      = 0;
-            int previousGameRound = 0;
+            int currentPlayer = 0;
+            int player        = 0;
 
-            int.TryParse(value.ToString(), out currentRound);
-            int.TryParse(parameter.ToString(), out previousGameRound);
+            int.TryParse(value.ToString(), out currentPlayer);
+            int.TryParse(parameter.ToString(), out player);
 
-            if (currentRound == previousGameRound)
+            if (currentPlayer == player)
             {
-                // Current round
+                // Current player
                 return 26;
             }
             else
             {
-                // Not the current round
+                // Not the current player
                 return 20;
             }
         }
@@ -77,20 +77,20 @@ namespace Scoreboard
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            int currentRound      = 0;
-            int previousGameRound = 0;
+            int currentPlayer = 0;
+            int player        = 0;
 
-            int.TryParse(value.ToString(), out currentRound);
-            int.TryParse(parameter.ToString(), out previousGameRound);
+            int.TryParse(value.ToString(), out currentPlayer);
+            int.TryParse(parameter.ToString(), out player);
 
-            if (currentRound == previousGameRound)
+            if (currentPlayer == player)
             {
-                // Current round
+                // Current player
                 return Color.Black;
             }
             else
             {
-                // Not the current round
+                // Not the current player
                 return Color.Gray;
             }
         }
