@@ -95,11 +95,11 @@ namespace Scoreboard
             get
             {
                 return nextPlayerCommand
-                                ?? (nextPlayerCommand = new Command(async () => await GotToNextPlayer()));
+                                ?? (nextPlayerCommand = new Command(async () => await GoToNextPlayer()));
             }
         }
 
-		private async Task GotToNextPlayer()
+		private async Task GoToNextPlayer()
 		{
             if (string.IsNullOrWhiteSpace(CurrentScore))
             {
@@ -274,15 +274,15 @@ namespace Scoreboard
 
         #endregion
 
-        #region SubstractCommand
+        #region SubtractCommand
 
-        private Command<string> substractCommand;
-        public Command<string> SubstractCommand
+        private Command<string> subtractCommand;
+        public Command<string> SubtractCommand
         {
             get
             {
-                return substractCommand
-                                ?? (substractCommand = new Command<string>(Subtract));
+                return subtractCommand
+                                ?? (subtractCommand = new Command<string>(Subtract));
             }
         }
 
