@@ -32,10 +32,10 @@ namespace Scoreboard
 
 		void Handle_ItemSelected(object sender, SelectedItemChangedEventArgs e)
 		{
-			var itemSelected = sender as ListView;
-			if (itemSelected?.SelectedItem == null) return;
-			vm.EditCommand.Execute(itemSelected.SelectedItem);
-			itemSelected.SelectedItem = null;
+			var listView = sender as ListView;
+			if (listView?.SelectedItem == null) return;
+			vm.EditCommand.Execute(listView.SelectedItem);
+			listView.SelectedItem = null;
 		}
 
 		public void OnEdit(object sender, EventArgs e)

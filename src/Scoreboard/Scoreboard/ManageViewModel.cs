@@ -53,12 +53,10 @@ public class ManageViewModel : ViewModelBase
             switch (manageType)
             {
                 case ManageType.GameNames:
-                    var gameTask = DataService.GetGameNames();
-                    games = await gameTask;
+                    games = await DataService.GetGameNames();
                     break;
                 case ManageType.PlayerNames:
-                    var playerTask = DataService.GetPlayerNames();
-                    players = await playerTask;
+                    players = await DataService.GetPlayerNames();
                     break;
             }
 
