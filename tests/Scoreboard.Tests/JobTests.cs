@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Scoreboard.Tests;
 
-// One test a job (shared/PLAN.md), through the app as the phone's user drives it.
+// One test for each thing the app does, through the app as the phone's user drives it.
 public class JobTests : AppTest
 {
     [Fact]
